@@ -39,7 +39,7 @@ namespace kcontextmenu
 
         public static string getCommandString(uint command)
         {
-            string result ="";
+            string result = MenuMng.getName(MenuMng.m_lastCommands, command.ToString());
 
             return  result;
         }
@@ -84,7 +84,7 @@ namespace kcontextmenu
                 else
                 {
                     //文件夹还是文件？
-                    bool isDir = !Utils.isFile(paths[0]);
+                    bool isDir = !KFile.isFile(paths[0]);
                     MessageBox.Show("one select by " + isDir);
                     string[][] tmpCommands = Command.m_FileCommand;
                     if (isDir)
