@@ -20,26 +20,29 @@ typedef struct { int count; ITEM *items; } MENU;
 static MENU *menus;
 static int menu_count;
 
+/* Copies text into buffer, cut to max - 1 characters and NUL-ended; returns the length copied. */
+static size_t copy_text(const char *text, char *buffer, intptr_t max)
+{
+    size_t len = strlen(text);
+    if (len > (size_t)max - 1)
+        len = max - 1;
+    memcpy(buffer, text, len);
+    buffer[len] = 0;
+    return len;
+}
+
 /* Index 0xFFFFFFFF gives the count of names; a null buffer gives the length of name iFile. */
 unsigned DragQueryFile(uintptr_t hDrop, uintptr_t iFile, char *buffer, intptr_t cch)
 {
     const char *name = (const char *)hDrop;
     unsigned n = 0;
-    size_t len;
     for (; *name && n != (unsigned)iFile; n++)
         name += strlen(name) + 1;
     if ((unsigned)iFile == 0xFFFFFFFF)
         return n;
-    len = strlen(name);
-    if (!buffer || !len)
-        return len;
-    if (cch <= 0)
-        return 0;
-    if (len > (size_t)cch - 1)
-        len = cch - 1;
-    memcpy(buffer, name, len);
-    buffer[len] = 0;
-    return len;
+    if (!buffer || !*name)
+        return strlen(name);
+    return cch <= 0 ? 0 : copy_text(name, buffer, cch);
 }
 
 HMENU *CreatePopupMenu(void)
@@ -100,17 +103,11 @@ int GetMenuString(HMENU *hmenu, intptr_t position, char *text, intptr_t max, uin
 {
     MENU *menu = menu_of(hmenu);
     int at = menu ? item_index(menu, position, flags) : -1;
-    size_t len;
     if (at < 0)
         return 0;
-    len = strlen(menu->items[at].text);
     if (!text || max <= 0)
-        return len;
-    if (len > (size_t)max - 1)
-        len = max - 1;
-    memcpy(text, menu->items[at].text, len);
-    text[len] = 0;
-    return len;
+        return strlen(menu->items[at].text);
+    return copy_text(menu->items[at].text, text, max);
 }
 
 int GetMenuItemID(HMENU *hmenu, intptr_t position)
