@@ -20,7 +20,6 @@ public class Explorer
     public const string FOLDER_HANDLERS = @"Folder\shellex\ContextMenuHandlers";
     public const uint ID_FIRST = 1;
     const uint ID_LAST = 0x7FFF;
-    const uint MF_BYPOSITION = 0x400;
     static readonly Guid IID_IShellExtInit = new Guid("000214e8-0000-0000-c000-000000000046");
     static readonly Guid IID_IContextMenu = new Guid("000214E4-0000-0000-C000-000000000046");
 
@@ -161,7 +160,7 @@ public class Explorer
         for (int i = 0; i < GetMenuItemCount(Menu); i++)
         {
             StringBuilder name = new StringBuilder(256);
-            GetMenuString(Menu, (IntPtr)i, name, (IntPtr)name.Capacity, (IntPtr)MF_BYPOSITION);
+            GetMenuString(Menu, (IntPtr)i, name, (IntPtr)name.Capacity, (IntPtr)(uint)MFMENU.MF_BYPOSITION);
             uint offset = (uint)GetMenuItemID(Menu, (IntPtr)i) - ID_FIRST;
             yield return offset + "\t" + name + "\thelp: " + HelpText(offset);
         }
