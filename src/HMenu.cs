@@ -3,15 +3,15 @@ using System.Runtime.InteropServices;
 namespace kcontextmenu
 {
     /// <summary>
-    /// H menu class for base menu class
+    /// H menu handle, passed by value as Windows passes an HMENU
     /// </summary>
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
-    public class HMenu
+    public struct HMenu
     {
         /// <summary>
         /// The only field, holding the menu handle value.
         /// </summary>
-        public int d;
+        public System.IntPtr d;
     }
 
 }

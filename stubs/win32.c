@@ -3,9 +3,8 @@
  * Explorer use; built into libuser32.so and libshell32.so, which Mono loads for
  * DllImport("user32") and DllImport("shell32").
  *
- * A drop handle points at NUL-ended names ended by an empty name. A menu handle is marshaled as a
- * pointer to {int d}: menus are kept here by d, and CreatePopupMenu returns a malloc'd {d}, since
- * Mono frees the block that a P/Invoke returns for a class.
+ * A drop handle points at NUL-ended names ended by an empty name. A menu handle is, as on Windows,
+ * a pointer-sized value: here the address of the menu that CreatePopupMenu made.
  */
 #include <stdint.h>
 #include <stdlib.h>
@@ -13,11 +12,11 @@
 
 #define MF_BYPOSITION 0x400
 
-typedef struct { int d; } HMENU;
 typedef struct { uintptr_t id; char *text; } ITEM;
 typedef struct { int count; ITEM *items; } MENU;
+typedef MENU *HMENU;
 
-static MENU *menus;
+static MENU **menus;
 static int menu_count;
 
 /* Copies text into buffer, cut to max - 1 characters and NUL-ended; returns the length copied. */
@@ -45,19 +44,22 @@ unsigned DragQueryFile(uintptr_t hDrop, uintptr_t iFile, char *buffer, intptr_t 
     return cch <= 0 ? 0 : copy_text(name, buffer, cch);
 }
 
-HMENU *CreatePopupMenu(void)
+HMENU CreatePopupMenu(void)
 {
-    HMENU *handle = malloc(sizeof *handle);
+    MENU *menu = calloc(1, sizeof *menu);
     menus = realloc(menus, (menu_count + 1) * sizeof *menus);
-    menus[menu_count].count = 0;
-    menus[menu_count].items = NULL;
-    handle->d = ++menu_count;
-    return handle;
+    menus[menu_count++] = menu;
+    return menu;
 }
 
-static MENU *menu_of(HMENU *hmenu)
+/* The menu of a handle that CreatePopupMenu gave; NULL for any other value. */
+static MENU *menu_of(HMENU hmenu)
 {
-    return hmenu && hmenu->d > 0 && hmenu->d <= menu_count ? &menus[hmenu->d - 1] : NULL;
+    int i;
+    for (i = 0; i < menu_count; i++)
+        if (menus[i] == hmenu)
+            return hmenu;
+    return NULL;
 }
 
 /* The index of an entry, by position or by command id; -1 when there is none. */
@@ -72,7 +74,7 @@ static int item_index(MENU *menu, uintptr_t position, unsigned flags)
     return -1;
 }
 
-int InsertMenu(HMENU *hmenu, intptr_t position, unsigned flags, uintptr_t id, const char *text)
+int InsertMenu(HMENU hmenu, intptr_t position, unsigned flags, uintptr_t id, const char *text)
 {
     MENU *menu = menu_of(hmenu);
     int at;
@@ -93,13 +95,13 @@ int InsertMenu(HMENU *hmenu, intptr_t position, unsigned flags, uintptr_t id, co
     return 1;
 }
 
-int GetMenuItemCount(HMENU *hmenu)
+int GetMenuItemCount(HMENU hmenu)
 {
     MENU *menu = menu_of(hmenu);
     return menu ? menu->count : -1;
 }
 
-int GetMenuString(HMENU *hmenu, intptr_t position, char *text, intptr_t max, uintptr_t flags)
+int GetMenuString(HMENU hmenu, intptr_t position, char *text, intptr_t max, uintptr_t flags)
 {
     MENU *menu = menu_of(hmenu);
     int at = menu ? item_index(menu, position, flags) : -1;
@@ -110,7 +112,7 @@ int GetMenuString(HMENU *hmenu, intptr_t position, char *text, intptr_t max, uin
     return copy_text(menu->items[at].text, text, max);
 }
 
-int GetMenuItemID(HMENU *hmenu, intptr_t position)
+int GetMenuItemID(HMENU hmenu, intptr_t position)
 {
     MENU *menu = menu_of(hmenu);
     int at = menu ? item_index(menu, position, MF_BYPOSITION) : -1;
