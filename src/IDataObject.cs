@@ -39,7 +39,8 @@ namespace kcontextmenu
    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
    public interface IEnumFORMATETC
    {
-      IEnumFORMATETC Next([MarshalAs(UnmanagedType.U8)] int celt, ref FORMATETC rgelt, IntPtr pceltFetched);
+      [PreserveSig]
+      int Next(uint celt, ref FORMATETC rgelt, IntPtr pceltFetched);
    }
    #endregion
 }
