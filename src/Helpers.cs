@@ -49,7 +49,7 @@ public class Helpers
 
 
     [DllImport("user32", EntryPoint = "SetMenuInfo")]
-    internal static extern bool SetMenuInfo(MENUITEMINFO menuinfo);
+    internal static extern bool SetMenuInfo(HMenu hmenu, ref MENUINFO menuinfo);
 
     [DllImport("user32", EntryPoint = "DeleteMenu")]
     internal static extern bool DeleteMenu(HMenu hmenu, System.IntPtr nPosition, System.IntPtr uflags);

@@ -68,6 +68,22 @@ namespace kcontextmenu
 
     #endregion
 
+    #region MENUINFO
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct MENUINFO
+    {
+        public uint cbSize;
+        public uint fMask;
+        public uint dwStyle;
+        public uint cyMax;
+        public IntPtr hbrBack;
+        public uint dwContextHelpID;
+        public UIntPtr dwMenuData;
+    }
+
+    #endregion
+
     #region FORMATETC
 
     public enum TYMED : uint
