@@ -133,7 +133,6 @@ namespace kcontextmenu
                 // user name, server, port, cookie, header. LF-only line breaks leave a single
                 // element and fail the check.
                 string auth = System.IO.File.OpenText("K:/_zalsalio.auth.object_").ReadToEnd();
-                MessageBox.Show(auth);
                 string[] ss = auth.Split(new string[] { "\r\n" }, System.StringSplitOptions.None);
                 if (ss == null || ss.Length < 6)
                 {
