@@ -85,7 +85,6 @@ namespace kcontextmenu
                 {
                     //文件夹还是文件？
                     bool isDir = !KFile.isFile(paths[0]);
-                    MessageBox.Show("one select by " + isDir);
                     string[][] tmpCommands = Command.m_FileCommand;
                     if (isDir)
                     {
