@@ -302,7 +302,7 @@ namespace kcontextmenu
         {
             try
             {
-                FileStream fs = new FileStream(path, System.IO.FileMode.Open);
+                FileStream fs = new FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                 System.Security.Cryptography.MD5 md5 = new MD5CryptoServiceProvider();
                 byte[] retVal = md5.ComputeHash(fs);
                 fs.Close();

@@ -25,6 +25,8 @@ public class LibraryTests : IDisposable
         Assert.Equal(6, KFile.getFileSize(file));
         Assert.Equal("abcd", KFile.readContentUTF8(file));
         Assert.Equal("f3fef6f30307f02bcae736775152bcda", KFile.getMD5(file));
+        using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+            Assert.Equal("f3fef6f30307f02bcae736775152bcda", KFile.getMD5(file));
         Assert.True(KFile.getModifyTime(file) > 0);
 
         KFile.writeContentUTF8(file, "héllo");
