@@ -337,14 +337,8 @@ namespace kcontextmenu
             {
 
                  sr = new StreamReader(path, System.Text.Encoding.UTF8);
-                String temp = "";
-                // ReadLine strips line breaks and lines are appended directly, so "a\r\nb" returns
-                // "ab".
-                while ((temp = sr.ReadLine()) != null)
-                {
-
-                    sb.Append(temp);
-                }
+                String temp = sr.ReadToEnd();
+                sb.Append(temp);
             }
             catch (Exception err)
             {

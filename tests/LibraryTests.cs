@@ -23,7 +23,7 @@ public class LibraryTests : IDisposable
         string file = Path.Combine(a, "1.txt");
         Assert.True(KFile.createFile(file, new MemoryStream(Encoding.UTF8.GetBytes("ab\r\ncd"))));
         Assert.Equal(6, KFile.getFileSize(file));
-        Assert.Equal("abcd", KFile.readContentUTF8(file));
+        Assert.Equal("ab\r\ncd", KFile.readContentUTF8(file));
         Assert.Equal("f3fef6f30307f02bcae736775152bcda", KFile.getMD5(file));
         using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
             Assert.Equal("f3fef6f30307f02bcae736775152bcda", KFile.getMD5(file));
