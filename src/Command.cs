@@ -131,7 +131,7 @@ namespace kcontextmenu
                 // The file needs at least six CRLF-separated lines in fixed order: session id,
                 // user name, server, port, cookie, header. LF-only line breaks leave a single
                 // element and fail the check.
-                string auth = System.IO.File.OpenText("K:/_zalsalio.auth.object_").ReadToEnd();
+                string auth = System.IO.File.ReadAllText("K:/_zalsalio.auth.object_");
                 string[] ss = auth.Split(new string[] { "\r\n" }, System.StringSplitOptions.None);
                 if (ss == null || ss.Length < 6)
                 {
