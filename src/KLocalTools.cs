@@ -38,7 +38,7 @@ namespace kcontextmenu
 
         public static void openFile(String file)
         {
-            Process.Start(file);
+            Process.Start(file)?.Dispose();
 
 
         }
