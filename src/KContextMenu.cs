@@ -290,7 +290,8 @@ namespace kcontextmenu
             }
             for (uint n = 0; n < nFileCount; n++)
             {
-                StringBuilder Buffer = new StringBuilder(255);
+                // With no buffer DragQueryFile gives the name's length, so no path is cut short.
+                StringBuilder Buffer = new StringBuilder((int)Helpers.DragQueryFile(m_hDrop, Utils.toUIntPtr(n), null, Utils.toIntPtr(0)) + 1);
                 Helpers.DragQueryFile(m_hDrop, Utils.toUIntPtr(n), Buffer, Utils.toIntPtr((Buffer.Capacity + 1)));
                 paths[n] = Buffer.ToString();
             }
