@@ -131,7 +131,7 @@ namespace kcontextmenu
 
             }
             hk2.Close();
-
+            hk.Close();
 
 
         }
