@@ -122,9 +122,9 @@ namespace kcontextmenu
 
                 hk2.SetValue(null, GUID);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message);
             }
             finally
             {
