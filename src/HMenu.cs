@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace kcontextmenu
 {
     /// <summary>
-    /// H menu handle, passed by value as Windows passes an HMENU
+    /// A menu handle, passed by value as Windows passes an HMENU.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct HMenu
@@ -11,7 +11,7 @@ namespace kcontextmenu
         /// <summary>
         /// The only field, holding the menu handle value.
         /// </summary>
-        public System.IntPtr d;
+        public System.IntPtr handle;
     }
 
 }
