@@ -39,9 +39,7 @@ namespace kcontextmenu
 
         public static string getCommandString(uint command)
         {
-            string result = MenuMng.getName(MenuMng.m_lastCommands, command.ToString());
-
-            return  result;
+            return MenuMng.getName(MenuMng.m_lastCommands, command.ToString());
         }
 
         /// <summary>
