@@ -16,7 +16,7 @@ namespace kcontextmenu
         /// Rows are {number as text, name}; the number is compared with command.ToString(), so row
         /// order must follow the menu numbering.
         /// </summary>
-        public static string[][] m_MutilsCommand ={ new string[]{"0","share"},
+        public static string[][] m_MultiCommand ={ new string[]{"0","share"},
                                                     new string[]{"1","release"},
                                                     new string[]{"2","link"}};
         public static string[][] m_localCommand = {new string[]{"0","upload"},
@@ -51,15 +51,15 @@ namespace kcontextmenu
         {
             //第一步：确定路径
             //多个文件同时选择
-            bool isMutil = paths.Length > 1;
+            bool isMulti = paths.Length > 1;
             string klc="";
-            if (isMutil)
+            if (isMulti)
             {
-                for (int i = 0; i < Command.m_MutilsCommand.Length; i++)
+                for (int i = 0; i < Command.m_MultiCommand.Length; i++)
                 {
-                    if (m_MutilsCommand[i][0].Equals(command.ToString()))
+                    if (m_MultiCommand[i][0].Equals(command.ToString()))
                     {
-                        klc = m_MutilsCommand[i][1];
+                        klc = m_MultiCommand[i][1];
                         break;
                     }
                 }
@@ -139,7 +139,7 @@ namespace kcontextmenu
                 string userName = ss[1];
                 string server =ss[2];
                 string port = ss[3];
-                string cookice = ss[4];
+                string cookie = ss[4];
                 string auth_header = ss[5];
 
                 string[][] paramsArrays = {new string[]{ "Tx_ShellPath",path},
@@ -147,7 +147,7 @@ namespace kcontextmenu
                                             new string[]{"ZalsalioUserName", userName},
                                             new string[]{"ZalsalioServerName", server},
                                             new string[]{"ZalsalioServerPort", port},
-                                            new string[]{"ZalsalioAuthCookie", cookice},
+                                            new string[]{"ZalsalioAuthCookie", cookie},
                                             new string[]{"ZalsalioAuthheader", auth_header} };
 
                 string url = "http://127.0.0.1:33305/shellext/" + klc;

@@ -27,7 +27,7 @@ namespace kcontextmenu
             }
             if (paths.Length > 1)
             {
-                m_commands = Command.m_MutilsCommand;
+                m_commands = Command.m_MultiCommand;
             }
             else if (Utils.getCloudPath(paths) < 1)
             {
