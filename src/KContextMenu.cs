@@ -172,7 +172,7 @@ namespace kcontextmenu
 
                     FORMATETC fmt = new FORMATETC();
                     fmt.cfFormat = CLIPFORMAT.CF_HDROP;
-                    fmt.ptd = Utils.toUIntPtr((uint)0);
+                    fmt.ptd = Utils.toUIntPtr(0);
                     fmt.dwAspect = DVASPECT.DVASPECT_CONTENT;
                     // lindex -1 requests all of the data rather than one piece.
                     fmt.lindex = Utils.toIntPtr(-1);
@@ -256,7 +256,7 @@ namespace kcontextmenu
                     case GCS.VERBA:
                         break;
                     case GCS.HELPTEXTW:
-                        result = Command.getCommandString((uint)idcmd);
+                        result = Command.getCommandString(idcmd);
                         if (!String.IsNullOrEmpty(result))
                         {
                             // cchMax counts UTF-16 characters, so the byte buffer is twice that;
@@ -283,7 +283,7 @@ namespace kcontextmenu
         {
 
             string[] paths = null;
-            uint nFileCount = Helpers.DragQueryFile(m_hDrop, Utils.toUIntPtr((uint)0xFFFFFFFF), null, Utils.toIntPtr(0));
+            uint nFileCount = Helpers.DragQueryFile(m_hDrop, Utils.toUIntPtr(0xFFFFFFFF), null, Utils.toIntPtr(0));
             if (nFileCount != 0)
             {
                 paths = new string[nFileCount];
@@ -292,7 +292,7 @@ namespace kcontextmenu
             {
                 // With no buffer DragQueryFile gives the name's length, so no path is cut short.
                 StringBuilder Buffer = new StringBuilder((int)Helpers.DragQueryFile(m_hDrop, Utils.toUIntPtr(n), null, Utils.toIntPtr(0)) + 1);
-                Helpers.DragQueryFile(m_hDrop, Utils.toUIntPtr(n), Buffer, Utils.toIntPtr((Buffer.Capacity + 1)));
+                Helpers.DragQueryFile(m_hDrop, Utils.toUIntPtr(n), Buffer, Utils.toIntPtr(Buffer.Capacity + 1));
                 paths[n] = Buffer.ToString();
             }
             return paths;
@@ -339,7 +339,7 @@ namespace kcontextmenu
 
                 // Base64 turns the bytes into plain text for the URL; every 3 bytes become 4
                 // characters.
-                KLocalTools.openFile("klc://" + klc.ToString() + "/" + System.Convert.ToBase64String(buffer)); 
+                KLocalTools.openFile("klc://" + klc + "/" + System.Convert.ToBase64String(buffer)); 
 
             }
             catch (ArgumentNullException err)
