@@ -186,14 +186,13 @@ namespace kcontextmenu
                      // later.
                      m_hDrop = stg.hGlobal;
 
-                     StringBuilder Buffer = new StringBuilder();
                     // Index 0xFFFFFFFF makes DragQueryFile return the file count instead of
                     // copying a name.
                     uint nFileCount = Helpers.DragQueryFile(m_hDrop, Utils.toUIntPtr(0xFFFFFFFF), null, Utils.toIntPtr(0));
 
                     if (nFileCount == 0 ) return -1;
 
-                    return 0;
+                    return S_OK;
                 }
             }
             catch (Exception)
