@@ -103,10 +103,6 @@ namespace kcontextmenu
             {
                 MessageBox.Show(ex.Message);
             }
-            finally
-            {
-
-            }
             hk2.Close();
             hk.Close();
 
@@ -125,10 +121,6 @@ namespace kcontextmenu
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
-            }
-            finally
-            {
-
             }
             hk2.Close();
             hk.Close();
@@ -360,10 +352,6 @@ namespace kcontextmenu
             catch (Exception err)
             {
                 MessageBox.Show("Exception... " + err.ToString());
-            }
-            finally
-            {
-
             }
         }
 
