@@ -198,7 +198,7 @@ namespace kcontextmenu
 
 
 
-        protected uint m_CmdFrist = 0;
+        protected uint m_CmdFirst = 0;
 
         private MenuMng m_mm = null;
 
