@@ -62,7 +62,7 @@ namespace kcontextmenu
             // succeed without error.
             if (isDir(path))
             {
-                throw new Exception("目录已存在：" + path.ToString());
+                throw new Exception("目录已存在：" + path);
             }
             System.IO.Directory.CreateDirectory(path);
             return isDir(path);
@@ -115,7 +115,7 @@ namespace kcontextmenu
             }
             // Joins the parent's full path with "/": C:\a\b renamed to c gives "C:\a/c". The
             // target is not checked first; Directory.Move throws if it exists.
-            String newpath = (System.IO.Directory.GetParent(path)).FullName + "/" + name;
+            String newpath = System.IO.Directory.GetParent(path).FullName + "/" + name;
             System.IO.Directory.Move(path, newpath);
             return isDir(newpath);
         }
@@ -253,7 +253,7 @@ namespace kcontextmenu
 
             // Same "/" join as renameDir. The exception message below names the source path, not
             // the target.
-            String newpath = (System.IO.Directory.GetParent(path)).FullName + "/" + name;
+            String newpath = System.IO.Directory.GetParent(path).FullName + "/" + name;
             if (isFile(newpath))
             {
                 throw new Exception("目标名称已存在：" + path);
@@ -337,8 +337,7 @@ namespace kcontextmenu
             {
 
                  sr = new StreamReader(path, System.Text.Encoding.UTF8);
-                String temp = sr.ReadToEnd();
-                sb.Append(temp);
+                sb.Append(sr.ReadToEnd());
             }
             catch (Exception err)
             {
