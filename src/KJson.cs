@@ -21,9 +21,9 @@ namespace kcontextmenu
             }
             JObject obj = new JObject();
 
-            foreach (KeyValuePair<string, string> key in map)
+            foreach (KeyValuePair<string, string> pair in map)
             {
-                obj.Add(key.Key, key.Value.ToString());
+                obj.Add(pair.Key, pair.Value.ToString());
             }
 
             return obj.ToString();
@@ -64,11 +64,11 @@ namespace kcontextmenu
 
             IJEnumerable<JToken> set = array.Children().Values();
             ArrayList list = new ArrayList();
-            using (IEnumerator<JToken> itet = set.GetEnumerator())
+            using (IEnumerator<JToken> it = set.GetEnumerator())
             {
-                while (itet.MoveNext())
+                while (it.MoveNext())
                 {
-                    list.Add(itet.Current.ToString());
+                    list.Add(it.Current.ToString());
                 }
             }
             return (String[])list.ToArray(typeof(System.String));
@@ -118,14 +118,14 @@ namespace kcontextmenu
             }
             JArray array = JArray.Parse(json);
             String[][] result = new String[array.Count][];
-            int itet = 0;
+            int index = 0;
             using (IEnumerator<JToken> it = array.GetEnumerator())
             {
                 while (it.MoveNext())
                 {
 
-                    result[itet] = KJson.Json2Array(it.Current.ToString());
-                    itet++;
+                    result[index] = KJson.Json2Array(it.Current.ToString());
+                    index++;
                 }
             }
             return result;
