@@ -22,18 +22,13 @@ namespace kcontextmenu
         {
             // Location is this assembly's file, so inside Explorer it gives the DLL path, not the
             // host's.
-            Assembly assm = Assembly.GetExecutingAssembly();
-            string fullName = assm.Location.ToString();
-            return fullName;
+            return Assembly.GetExecutingAssembly().Location;
 
         }
 
         public static String getDLLParentPath()
         {
-            String tmp = getDLLPath();
-
-            FileInfo fi = new FileInfo(tmp);
-            return fi.Directory.FullName;
+            return new FileInfo(getDLLPath()).Directory.FullName;
         }
 
         public static void openFile(String file)
