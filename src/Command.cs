@@ -66,9 +66,9 @@ namespace kcontextmenu
             }
             else
             {
-                // A single item where getCloudPath gives less than 1, with command 0, uses the
-                // local table; any other single item uses the file or folder table.
-                if (Utils.getCloudPath(paths) < 1 && command == 0)
+                // A single item off the cloud disk, with command 0, uses the local table; any
+                // other single item uses the file or folder table.
+                if (Utils.countCloudPaths(paths) < 1 && command == 0)
                 {
                     for (int i = 0; i < Command.m_localCommand.Length; i++)
                     {
@@ -104,9 +104,9 @@ namespace kcontextmenu
             string path = "";
             for (int i = 0; i < paths.Length; i++)
             {
-                // Items rated 1 lose their first two characters, the drive letter and colon:
-                // "K:/x/1.txt" becomes "/x/1.txt".
-                if (Utils.getCloudPath(new string[]{ paths[i]}) == 1)
+                // Items on the cloud disk lose their first two characters, the drive letter and
+                // colon: "K:/x/1.txt" becomes "/x/1.txt".
+                if (Utils.countCloudPaths(new string[]{ paths[i]}) == 1)
                 {
                     //  Tx_ShellPathk:/k_netdisk/1.txt
                     //首先去掉k:

@@ -29,7 +29,7 @@ namespace kcontextmenu
             {
                 m_commands = Command.m_MultiCommand;
             }
-            else if (Utils.getCloudPath(paths) < 1)
+            else if (Utils.countCloudPaths(paths) < 1)
             {
                 m_commands = Command.m_localCommand;
             }

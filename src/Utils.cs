@@ -14,7 +14,7 @@ namespace kcontextmenu
         /// <summary>
         /// Counts the paths on the cloud disk, the drive K: in either case.
         /// </summary>
-        public static int getCloudPath(string[] paths)
+        public static int countCloudPaths(string[] paths)
         {
             int count = 0;
             foreach (string path in paths)
