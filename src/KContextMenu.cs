@@ -222,7 +222,7 @@ namespace kcontextmenu
                 m_mm = new MenuMng(getSelectPaths());
                 m_mm.CreateMenu(hMenu, iMenu, idCmdFirst, idCmdLast, uFlags);
 
-                return m_mm._g_id;
+                return m_mm.m_idCount;
                 #endregion
             }
             else

@@ -14,7 +14,7 @@ namespace kcontextmenu
         /// <summary>
         /// Count of command ids the menu used, returned to the shell by QueryContextMenu.
         /// </summary>
-        public int _g_id = 0;
+        public int m_idCount = 0;
 
         private string[][] m_commands;
 
@@ -45,12 +45,12 @@ namespace kcontextmenu
 
         public void CreateMenu(HMenu hMenu, uint iMenu, uint idCmdFirst, uint idCmdLast, CMF uFlags)
         {
-            _g_id = 0;
+            m_idCount = 0;
             for (int row = 0; row < m_commands.Length && idCmdFirst + row <= idCmdLast; row++)
             {
                 Helpers.InsertMenu(hMenu, Utils.toIntPtr((int)iMenu + row), MFMENU.MF_STRING | MFMENU.MF_BYPOSITION,
                     Utils.toIntPtr((int)idCmdFirst + row), m_commands[row][1]);
-                _g_id++;
+                m_idCount++;
             }
             m_lastCommands = m_commands;
         }
