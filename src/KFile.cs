@@ -332,12 +332,12 @@ namespace kcontextmenu
         {
             StreamReader sr=null;
             System.Exception ex = null;
-            StringBuilder sb = new StringBuilder();
+            String text = "";
             try
             {
 
                  sr = new StreamReader(path, System.Text.Encoding.UTF8);
-                sb.Append(sr.ReadToEnd());
+                text = sr.ReadToEnd();
             }
             catch (Exception err)
             {
@@ -356,7 +356,7 @@ namespace kcontextmenu
             {
                 throw ex;
             }
-            return sb.ToString();
+            return text;
         }
 
         /**
